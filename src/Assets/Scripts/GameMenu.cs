@@ -95,10 +95,10 @@ public class GameMenu : MonoBehaviour
 			_bCol.enabled = Set;
 		}
 		
-		gl.btnMenu.enabled = Set;
-		gl.btnRefresh.enabled = Set;
-		gl.btnWizard.enabled = Set;
-		gl.btnOptions.enabled = Set;
+		gl.btnMenu.gameObject.SetActive(Set);
+		gl.btnRefresh.gameObject.SetActive(Set);
+		gl.btnWizard.gameObject.SetActive(Set);
+		gl.btnOptions.gameObject.SetActive(Set);
 	}
 
 	public void ToggleOptions(Toggle Button)
