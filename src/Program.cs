@@ -127,10 +127,10 @@ public static class Program
 		bool theme = Engine.scene.Any(g => g.GetComponent<AudioSource>() is { enabled: true });
 		Console.WriteLine($"== level {Application.loadedLevel}; main theme {(theme ? "plays" : "silent")}"
 			+ (task == null ? "" : "; task panel " + (task.isOn ? "shown" : "hidden")));
-		foreach (GameObject g in Engine.scene.Where(g => g.GetComponent<Text>() is { text.Length: > 0 }))
-			Console.WriteLine($"{g.name}: {g.GetComponent<Text>().text}");
-		var buttons = Engine.scene.Where(g => g.GetComponent<Selectable>() != null).ToLookup(g => g.activeSelf,
-			g => g.name + (g.GetComponent<Selectable>().enabled ? "" : " (disabled)"));
+		foreach (Text t in Engine.scene.Select(g => g.GetComponent<Text>()).Where(t => t is { text.Length: > 0 }))
+			Console.WriteLine($"{t.name}: {t.text}");
+		var buttons = Engine.scene.Select(g => g.GetComponent<Selectable>()).Where(s => s != null)
+			.ToLookup(s => s.gameObject.activeSelf, s => s.name + (s.enabled ? "" : " (disabled)"));
 		Console.WriteLine($"buttons shown: {string.Join(", ", buttons[true])}; hidden: {string.Join(", ", buttons[false])}");
 		foreach (Tile t in Engine.scene.Select(g => g.GetComponent<Tile>()).Where(t => t != null))
 			Console.WriteLine($"{t.name} at ({t.transform.position.x:0.00}, {t.transform.position.y:0.00}){(t.placed ? ", placed" : "")}"
