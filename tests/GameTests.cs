@@ -57,6 +57,7 @@ public class GameTests : IDisposable
 	[Fact]
 	public void LevelButtonOpensTheLevelWithItsTaskOnTheFirstRunAndItsButtonsLater()
 	{
+		UnityEngine.Random.InitState(581); // the shuffle draws one key twice
 		Run("level 1");
 		Assert.Equal(1, Application.loadedLevel);
 		Assert.Equal("On the small cards, find the cover for each of the six flash cards.", Text("Task"));

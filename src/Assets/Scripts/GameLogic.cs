@@ -292,6 +292,8 @@ public class GameLogic : MonoBehaviour
 		foreach(var item in sourceList)
 		{
 			int key = UnityEngine.Random.Range(0, 20000);
+			while (sl.ContainsKey(key))
+				key = UnityEngine.Random.Range(0, 20000);
 			sl.Add(key, item);
 		}
 		sourceList.Clear();
