@@ -13,7 +13,7 @@ public static class Program
 {
 	public static void Main()
 	{
-		PlayerPrefs.path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "HelloComputer", "prefs.txt");
+		PlayerPrefs.path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "HelloComputer", "prefs.txt");
 		Begin();
 		for (string line; !Engine.quit && (line = Console.ReadLine()) != null;)
 			Command(line);
