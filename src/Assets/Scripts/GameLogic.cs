@@ -286,9 +286,9 @@ public class GameLogic : MonoBehaviour
 		}
 	}
 
-	public static void MakeMixList<Vector2>(IList<Vector2> sourceList)
+	public static void MakeMixList<T>(IList<T> sourceList)
 	{
-		SortedList<int, Vector2> sl = new SortedList<int, Vector2>();
+		SortedList<int, T> sl = new SortedList<int, T>();
 		foreach(var item in sourceList)
 		{
 			int key = UnityEngine.Random.Range(0, 20000);
