@@ -50,12 +50,10 @@ public class Tile : MonoBehaviour {
 	// Update is called once per frame
 	void Update () {
 		if (!isUse) {
-			Touch takeI;
-			takeI = Input.GetTouch (0);
-			Touch i = Input.GetTouch (0);
+			Touch touch = Input.GetTouch (0);
 
-			if (i.phase == TouchPhase.Began || Input.GetTouch (0).phase == TouchPhase.Moved) {
-				mousePos = Camera.main.ScreenToWorldPoint (new Vector3 (takeI.position.x,takeI.position.y,0));
+			if (touch.phase == TouchPhase.Began || touch.phase == TouchPhase.Moved) {
+				mousePos = Camera.main.ScreenToWorldPoint (new Vector3 (touch.position.x,touch.position.y,0));
 				if (move) {
 					transform.position = Vector2.MoveTowards (transform.position, mousePos - deltaMousePos, 1F);
 				} else {
