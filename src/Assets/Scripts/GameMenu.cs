@@ -91,8 +91,7 @@ public class GameMenu : MonoBehaviour
 		
 		for (int i = 0; i <= gl.Tiles.Count - 1; i++)
 		{
-			BoxCollider2D _bCol = (BoxCollider2D)gl.Tiles [i].GetComponent("BoxCollider2D");
-			_bCol.enabled = Set;
+			gl.Tiles [i].GetComponent<BoxCollider2D>().enabled = Set;
 		}
 		
 		gl.btnMenu.gameObject.SetActive(Set);

@@ -37,8 +37,8 @@ public class Tile : MonoBehaviour {
 		case("tile5"):place = 4;break;
 		case("tile6"):place = 5;break;
 		}
-		gl = GameObject.Find ("Main Camera").GetComponent("GameLogic") as GameLogic;
-		Data = GameObject.Find ("Main Camera").GetComponent("IO") as IO;
+		gl = GameObject.Find ("Main Camera").GetComponent<GameLogic>();
+		Data = GameObject.Find ("Main Camera").GetComponent<IO>();
 		backlight = GameObject.Find ("backlight");
 		backlight.gameObject.GetComponent<Renderer>().enabled = false;
 		shadow = transform.GetChild (0).GetChild (0).gameObject;
